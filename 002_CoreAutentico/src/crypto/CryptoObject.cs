@@ -1,0 +1,16 @@
+using System;
+
+namespace CoreAutentico.crypto
+{
+    public class CryptoObject
+    {
+        public FormatException Exception { get; set; }
+        public string Payload { get; set; }
+        public CryptoStatus Status { get; set; }
+        public CryptoObject()
+        {
+            Payload = "";
+            Status = CryptoStatus.NOT_VALID;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace CoreAutentico.crypto
+{
+    public enum CryptoStatus
+    {
+        VALID,
+        NOT_VALID
+    }
+}
