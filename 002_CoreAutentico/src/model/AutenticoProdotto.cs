@@ -12,12 +12,10 @@ using Newtonsoft.Json.Linq;
 using CoreAutentico.utils;
 using System.Linq;
 using System.Net.Http;
-using CoreAutentico.pages;
 using System.Globalization;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Plugin.NFC;
-using Plugin.Settings;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 
