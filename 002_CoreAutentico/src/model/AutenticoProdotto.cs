@@ -861,9 +861,9 @@ namespace CoreAutentico.model
                     {
                         try
                         {
-                            // The tag or its Uid may be missing here, and either case is sent as
-                            // an empty uid.
-                            uid = this.AutenticoTAG.Uid ?? "";
+                            // A replayed reading keeps its cached uid. Otherwise the tag or its
+                            // Uid may be missing here, and either case is sent as an empty uid.
+                            if (uid.Equals("")) uid = this.AutenticoTAG.Uid ?? "";
                         }
                         catch
                         {
