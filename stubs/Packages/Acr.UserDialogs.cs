@@ -36,7 +36,8 @@ namespace Acr.UserDialogs
         public string Caricamento { get; private set; }
         public IReadOnlyList<Dialogo> Aperti { get { lock (aperti) return aperti.ToList(); } }
 
-        Task<string> Apri(string titolo, string messaggio, params string[] pulsanti)
+        /// <summary>Opens a dialog; the answer is the button the user presses.</summary>
+        public Task<string> Apri(string titolo, string messaggio, params string[] pulsanti)
         {
             var d = new Dialogo { Titolo = titolo, Messaggio = messaggio, Pulsanti = pulsanti.Where(p => p != null).ToArray() };
             lock (aperti) aperti.Add(d);
@@ -57,6 +58,17 @@ namespace Acr.UserDialogs
             }
             d.Risposta.SetResult(pulsante);
             return true;
+        }
+
+        /// <summary>The device is switched off: every dialog closes unanswered (its task is cancelled).</summary>
+        public void Spegni()
+        {
+            lock (aperti)
+            {
+                aperti.ForEach(d => d.Risposta.TrySetCanceled());
+                aperti.Clear();
+            }
+            Caricamento = null;
         }
 
         public void Alert(string message, string title = null, string okText = null) => Apri(title, message, okText ?? "OK");

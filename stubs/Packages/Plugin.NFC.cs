@@ -55,6 +55,13 @@ namespace Plugin.NFC
         public void SetConfiguration(NfcConfiguration configuration) => Configuration = configuration;
         public void StartListening() => InAscolto = true;
 
+        /// <summary>The device is switched off: nothing listens any more.</summary>
+        public void Spegni()
+        {
+            InAscolto = false;
+            OnMessageReceived = null;
+        }
+
         /// <summary>A tag held to the device; false when nothing listens for it.</summary>
         public bool Ricevi(ITagInfo tag)
         {

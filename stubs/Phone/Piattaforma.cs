@@ -52,10 +52,13 @@ namespace NordeRa.Phone
         public Task Esegui(Func<Task> azione)
         {
             var fine = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            coda.Add(async () =>
+            // Not an async lambda: it would count as one of the app's operations.
+            coda.Add(() =>
             {
-                try { await azione(); fine.SetResult(true); }
-                catch (Exception e) { fine.SetException(e); }
+                Task lavoro;
+                try { lavoro = azione(); }
+                catch (Exception e) { fine.SetException(e); return; }
+                lavoro.ContinueWith(t => { if (t.IsFaulted) fine.SetException(t.Exception.InnerException); else fine.SetResult(true); }, TaskScheduler.Default);
             });
             return fine.Task;
         }
@@ -73,15 +76,15 @@ namespace NordeRa.Phone
 
         /// <summary>
         /// Sets up the headless platform once, with the phone's data folder (made when missing) as
-        /// the app's home: its documents and preferences live there. Later calls do nothing.
+        /// the app's home: its documents and preferences live there. Later calls change the folder only.
         /// </summary>
         public static void Avvia(string cartellaDati)
         {
-            if (Main != null)
-                return;
             Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(cartellaDati));
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
+            if (Main != null)
+                return;
             Main = new ThreadPrincipale();
             var piattaforma = new Piattaforma();
             Device.PlatformServices = piattaforma;

@@ -38,6 +38,7 @@ namespace NordeRa.Tests
             CrossPermissions.Current.Risposta = PermissionStatus.Granted;
             CrossPermissions.Current.Stato.Clear();
             CrossGeolocator.Current.Posizione = new Position(39.16, 8.52);
+            Plugin.LatestVersion.CrossLatestVersion.Current.VersioneStore = null;
         }
 
         static readonly HttpClient client = new HttpClient();

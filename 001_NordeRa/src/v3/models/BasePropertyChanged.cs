@@ -1,4 +1,4 @@
-using NordeRa.v3.helpers;
+global using BasePropertyChanged = NordeRa.v3.models.BasePropertyChanged;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

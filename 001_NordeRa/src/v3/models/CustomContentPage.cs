@@ -1,5 +1,6 @@
 using NordeRa.v3.resources;
 using Xamarin.Forms;
+using Color = Xamarin.Forms.Color;
 
 namespace NordeRa.v3.models
 {

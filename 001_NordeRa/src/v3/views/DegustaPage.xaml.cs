@@ -5,10 +5,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Picker = Xamarin.Forms.Picker;
 
 namespace NordeRa.v3.views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("v3/views/DegustaPage.xaml")]
     public partial class DegustaPage : CustomContentPage
     {
         string GLB_nomevino = "";

@@ -9,6 +9,9 @@ namespace NordeRa.v3.views
 {
     public partial class ErrorePage_new : CustomContentPage
     {
+        public const int ERRORE_TAG = 1;
+        public const int ERRORE_RIPETIZIONE = 2;
+
         public ErrorePage_new(CoreAutentico.model.AutenticoProdotto autenticoProdotto, int tipologia_errore = 0)
         {
             InitializeComponent();

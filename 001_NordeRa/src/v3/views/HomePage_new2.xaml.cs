@@ -1,4 +1,3 @@
-using NordeRa.Resources;
 using NordeRa.v3.models;
 using NordeRa.v3.viewModel;
 using CoreAutentico.model;

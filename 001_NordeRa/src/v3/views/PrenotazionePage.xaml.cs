@@ -8,7 +8,6 @@ using NordeRa.v3.resources;
 
 namespace NordeRa.v3.views
 {
-    [XamlFilePath("v3/views/PrenotazionePage.xaml")]
     public partial class PrenotazionePage : CustomContentPage
     {
         /// <summary>
