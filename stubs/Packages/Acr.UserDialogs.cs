@@ -41,7 +41,6 @@ namespace Acr.UserDialogs
         {
             var d = new Dialogo { Titolo = titolo, Messaggio = messaggio, Pulsanti = pulsanti.Where(p => p != null).ToArray() };
             lock (aperti) aperti.Add(d);
-            Evento?.Invoke("Dialogo: " + messaggio);
             return d.Risposta.Task;
         }
 

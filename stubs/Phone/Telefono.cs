@@ -427,6 +427,9 @@ namespace NordeRa.Phone
                 case Image im when im.Source != null:
                     sb.AppendLine(rientro + "(immagine " + NomeImmagine(im.Source) + ")");
                     break;
+                case Xamarin.Forms.Shapes.Ellipse punto when punto.Fill is SolidColorBrush pennello:
+                    sb.AppendLine(rientro + (pennello.Color == Color.White ? "o" : "*"));
+                    break;
                 case RefreshView r when r.IsRefreshing:
                     sb.AppendLine(rientro + "(aggiornamento in corso)");
                     break;

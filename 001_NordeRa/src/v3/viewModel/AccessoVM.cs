@@ -183,13 +183,13 @@ namespace NordeRa.v3.viewModel
             {
                 if (Utility.ValidateData(Email_form) && Utility.ValidateData(Passw_form)) {
                     await Task.Delay(1000);
+                    Utente utente = new Utente();
+                    Utente u = await utente.GetUtente(Email_form,Passw_form);
+                    Settings.Login(u.Nome, u.Email, u.Passw, u.Cognome);
                     Loggato = true;
                     NonLoggato = false;
                     Registrazione = false;
                     Login = false;
-                    Utente utente = new Utente();
-                    Utente u = await utente.GetUtente(Email_form,Passw_form);
-                    Settings.Login(u.Nome, u.Email, u.Passw, u.Cognome);
                     OnPropertyChanged(nameof(Email));
                     OnPropertyChanged(nameof(Nome));
                     OnPropertyChanged(nameof(Cognome));

@@ -35,6 +35,7 @@ namespace NordeRa.v3.views
             if (s == false)
             {
                 Xamarin.Essentials.Preferences.Set("isDisplayed", true);
+                Navigation.ShowPopup(new PopUpVideoPage());
             }
         }
         protected override void OnDisappearing()

@@ -1,3 +1,4 @@
+using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -12,6 +13,11 @@ namespace NordeRa.v3.views
         {
             // Builds the controls declared in the XAML; without it the page stays empty.
             InitializeComponent();
+        }
+
+        private void ApriPopup(object sender, System.EventArgs e)
+        {
+            Navigation.ShowPopup(new PopUp2Page());
         }
     }
 }
