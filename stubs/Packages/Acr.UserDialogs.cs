@@ -44,14 +44,14 @@ namespace Acr.UserDialogs
             return d.Risposta.Task;
         }
 
-        /// <summary>Answers the oldest open dialog with one of its buttons; false when none fits.</summary>
+        /// <summary>Answers the newest open dialog that has this button, as the one on top; false when none has it.</summary>
         public bool Rispondi(string pulsante)
         {
             Dialogo d;
             lock (aperti)
             {
-                d = aperti.FirstOrDefault();
-                if (d == null || !d.Pulsanti.Contains(pulsante))
+                d = aperti.LastOrDefault(a => a.Pulsanti.Contains(pulsante));
+                if (d == null)
                     return false;
                 aperti.Remove(d);
             }

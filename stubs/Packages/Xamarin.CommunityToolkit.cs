@@ -24,7 +24,13 @@ namespace Xamarin.CommunityToolkit.Helpers
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public void Init(ResourceManager resource) => resourceManager = resource;
+        /// <summary>Starts from the device's language.</summary>
+        public void Init(ResourceManager resource)
+        {
+            resourceManager = resource;
+            currentCulture = CultureInfo.CurrentUICulture;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(null));
+        }
 
         public object this[string text] => resourceManager.GetString(text, CurrentCulture);
 

@@ -26,6 +26,7 @@ namespace NordeRa.Phone
   permission camera|storage|location denied|granted
   store VERSIONE                  la versione nello store
   account EMAIL NOME              l'account scelto per l'accesso con Google
+  restart                         chiude e riapre l'app
   screen                          ristampa lo schermo
   help                            questi comandi
   quit                            esce";
@@ -48,6 +49,12 @@ namespace NordeRa.Phone
                 if (riga.Trim() == "help")
                 {
                     schermo.WriteLine(Comandi);
+                    continue;
+                }
+                if (riga.Trim() == "restart")
+                {
+                    telefono = await Telefono.Avvia(dati);
+                    schermo.Write(await telefono.Schermo());
                     continue;
                 }
                 string esito = await telefono.Comando(riga);

@@ -27,6 +27,7 @@ namespace NordeRa.Phone
     public class Telefono
     {
         static Telefono acceso;
+        static CultureInfo linguaDispositivo;
         readonly List<string> eventi = new List<string>();
         Page visibile;
         bool accessoGoogle;
@@ -46,22 +47,25 @@ namespace NordeRa.Phone
         }
 
         /// <summary>
-        /// Starts the phone with its data folder: the device state of a phone just switched on
-        /// (network on, a GPS fix, permissions granted when asked, the store at the installed
-        /// version), then the app, as MainActivity does.
+        /// Starts the app on the phone with its data folder, as MainActivity does; the first
+        /// start also sets the device state of a phone just switched on (network on, a GPS fix,
+        /// permissions granted when asked) and, while none is set, the store at the installed
+        /// version. A later start is the app closed and opened again: the device keeps its state.
         /// </summary>
         public static async Task<Telefono> Avvia(string cartellaDati)
         {
             Piattaforma.Avvia(cartellaDati);
-            // The device language is the machine's; without one, the app's own language.
-            if (CultureInfo.CurrentCulture.Name == "")
-                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("it-IT");
-            Connectivity.NetworkAccess = NetworkAccess.Internet;
-            CrossConnectivity.Current.IsConnected = true;
-            CrossGeolocator.Current.Posizione = new Position(39.1667, 8.5167);
-            CrossPermissions.Current.Stato.Clear();
-            CrossPermissions.Current.Risposta = PermissionStatus.Granted;
-            CrossMedia.Current.Foto = null;
+            // The device language is the machine's (without one, the app's own language); a
+            // language the app chose lasts only while it runs.
+            linguaDispositivo ??= CultureInfo.CurrentCulture.Name == "" ? new CultureInfo("it-IT") : CultureInfo.CurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = linguaDispositivo;
+            if (acceso == null)
+            {
+                Connectivity.NetworkAccess = NetworkAccess.Internet;
+                CrossConnectivity.Current.IsConnected = true;
+                CrossGeolocator.Current.Posizione = new Position(39.1667, 8.5167);
+                CrossPermissions.Current.Risposta = PermissionStatus.Granted;
+            }
             CrossLatestVersion.Current.VersioneInstallata = typeof(App).Assembly.GetName().Version.ToString(3);
             CrossLatestVersion.Current.VersioneStore ??= CrossLatestVersion.Current.VersioneInstallata;
 
@@ -234,10 +238,10 @@ namespace NordeRa.Phone
                         return "Sei già alla prima pagina.";
                     return null;
                 case "answer":
-                    var dialogo = UserDialogs.Instance.Aperti.FirstOrDefault();
+                    var dialogo = UserDialogs.Instance.Aperti.LastOrDefault();
                     if (dialogo == null)
                         return "Nessun dialogo aperto.";
-                    return UserDialogs.Instance.Rispondi(resto == "" ? dialogo.Pulsanti.First() : resto) ? null : "Il dialogo non ha il pulsante '" + resto + "'.";
+                    return UserDialogs.Instance.Rispondi(resto == "" ? dialogo.Pulsanti.First() : resto) ? null : "Nessun dialogo ha il pulsante '" + resto + "'.";
                 case "tag":
                     if (parti.Length < 1)
                         return "Scrivi: tag UID RECORD... (il payload per ultimo).";

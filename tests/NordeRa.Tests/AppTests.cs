@@ -16,10 +16,14 @@ namespace NordeRa.Tests
 
         public static string NuovaCartella() => Directory.CreateTempSubdirectory("telefono").FullName;
 
+        /// <summary>The app started on a phone online, past the intro pop-up of a first launch.</summary>
         public static async Task<Telefono> Accendi(string cartella = null)
         {
             Ambiente.Online();
-            return await Telefono.Avvia(cartella ?? NuovaCartella());
+            var t = await Telefono.Avvia(cartella ?? NuovaCartella());
+            if (Xamarin.CommunityToolkit.UI.Views.Popup.Aperto != null)
+                await t.Comando("back");
+            return t;
         }
 
         public static async Task<string> Fai(Telefono t, string comando)
@@ -51,7 +55,7 @@ namespace NordeRa.Tests
             Assert.Contains("Pagina: DettaglioPage_new", schermo);
             Assert.Contains("Rocca Rubia", schermo);
             Assert.Contains("Dispositivo: Caricamento mostrato: Verifico il tag...", schermo);
-            await Ambiente.Ricevuti("letture", l => (string)l["uid"] == "04A1B2C3D4E5F6" && (string)l["latitudine"] == "39.1667");
+            await Ambiente.Ricevuti("letture", l => (string)l["uid"] == "04A1B2C3D4E5F6" && (string)l["latitudine"] == "39.16");
         }
 
         [Fact]

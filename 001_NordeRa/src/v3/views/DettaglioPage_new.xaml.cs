@@ -168,8 +168,9 @@ namespace NordeRa.v3.views
             string lan = CultureInfo.CurrentCulture.ToString();
             string getLang = lan.Split('-')[0];
 
-            // The first line of the saved device profile takes precedence over the device culture.
-            if (profile != null)
+            // A saved language, the first line of the device profile, takes precedence over the
+            // device culture; the profile reset at start holds none.
+            if (!string.IsNullOrEmpty(profile?.Split('\n')[0]))
             {
                 getLang = profile.Split('\n')[0];
             }
