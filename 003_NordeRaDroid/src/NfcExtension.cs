@@ -11,8 +11,21 @@ namespace NordeRa.Droid
 {
     public static class NfcExtension
     {
+        /// <summary>
+        /// Reads the system information of the tag in the intent into CrossNFCext: NfcV tags by
+        /// type 0, MifareUltralight tags by type 1.
+        /// </summary>
         public static void OnNewIntent_new(Android.Content.Intent intent)
         {
+            var tag = intent.GetParcelableExtra(NfcAdapter.ExtraTag) as Tag;
+            if (tag == null)
+                return;
+            CrossNFCext.Clear();
+            string[] techList = tag.GetTechList();
+            if (Array.IndexOf(techList, "android.nfc.tech.NfcV") >= 0)
+                GetTag(tag, 0);
+            else if (Array.IndexOf(techList, "android.nfc.tech.MifareUltralight") >= 0)
+                GetTag(tag, 1);
         }
         /// <summary>
         /// Sets CrossNFCext.AFI for type 0 or CrossNFCext.TAMPER for type 1 as side effects; any

@@ -37,6 +37,10 @@ namespace NordeRa.v3.models
             Closed = 1,
             Open = 2,
             NotAvailable = 3,
+            TAMPER_INFECT = 4,
+            TAMPER_CLEAN = Closed,
+            TAMPER_OPEN = Open,
+            NOTAG = NotAvailable,
         };
 
         public static TamperStatus TAMPER { get; set; }
