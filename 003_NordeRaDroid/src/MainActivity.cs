@@ -11,7 +11,6 @@ using Xamarin.Forms;
 namespace NordeRa.Droid
 {
     [Activity(Label = "NordeRa",
-        Icon = "@mipmap/ic_lornenor",
         Theme = "@style/MainTheme",
         LaunchMode = LaunchMode.SingleTop,
         ScreenOrientation = ScreenOrientation.Portrait,
