@@ -9,7 +9,7 @@ log="${SERVER_LOG:-/tmp/nordera-server.log}"
 dotnet stubs/Server/bin/Debug/net10.0/Server.dll "$cert" >"$log" 2>&1 &
 SERVER_PID=$!
 for _ in $(seq 1 120); do
-  [ -s "$cert" ] && curl -s --cacert "$cert" -o /dev/null -X POST https://winery.example/api/action/GetProdotti.php && break
+  [ -s "$cert" ] && (exec 3<>/dev/tcp/127.0.0.1/443) 2>/dev/null && break
   kill -0 "$SERVER_PID" 2>/dev/null || { cat "$log"; echo "the stand-in server did not start" >&2; exit 1; }
   sleep 0.5
 done
