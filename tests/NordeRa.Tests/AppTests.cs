@@ -121,15 +121,5 @@ namespace NordeRa.Tests
             Assert.Contains("Dispositivo: Numero chiamato: +390781000000", await Fai(t, "tap Chiama"));
             Assert.Contains("Dispositivo: URL aperto: mailto:info@winery.example", await Fai(t, "tap Scrivi una e-mail"));
         }
-
-        [Fact]
-        public async Task Versione_PiuNuovaNelloStoreChiedeDiAggiornare()
-        {
-            string cartella = NuovaCartella();
-            Ambiente.Online();
-            Plugin.LatestVersion.CrossLatestVersion.Current.VersioneStore = "1.1.0";
-            var t = await Telefono.Avvia(cartella);
-            Assert.Contains("Dialogo: Nuova versione disponibile!", await t.Schermo());
-        }
     }
 }

@@ -107,6 +107,7 @@ namespace NordeRa.Tests
             Ambiente.Online();
             Plugin.LatestVersion.CrossLatestVersion.Current.VersioneStore = "1.1.0";
             var t = await NordeRa.Phone.Telefono.Avvia(NuovaCartella());
+            Assert.Contains("Dialogo: Nuova versione disponibile! - C'è una nuova versione disponibile. Scaricarla adesso? [Si] [No]", await t.Schermo());
             Assert.Contains("Dispositivo: Store aperto", await Fai(t, "answer Si"));
 
             Ambiente.Online(rete: false);
