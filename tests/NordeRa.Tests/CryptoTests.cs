@@ -39,5 +39,13 @@ namespace NordeRa.Tests
 
             Assert.False(Tag.Autentico("04A1B2C3D4E5F6", "ab12-rrubia-L1-7").ControlloCrittografia());
         }
+
+        [Fact]
+        public void AESCrypt_PasswordMaiuscolaSiRileggeESbagliataNonValida()
+        {
+            string cifrato = AESCrypt.Encrypt("F6B204C3E5A1D4", "ab12-rrubia-L1-2021-7");
+            Assert.Equal("ab12-rrubia-L1-2021-7", AESCrypt.Decrypt(cifrato, "F6B204C3E5A1D4").Payload);
+            Assert.Equal(CryptoStatus.NOT_VALID, AESCrypt.Decrypt(cifrato, "F6B204C3E5A1D5").Status);
+        }
     }
 }

@@ -40,7 +40,7 @@ namespace CoreAutentico.crypto
         private static byte[] GenerateKey(string password)
         {
             SHA256 sha256Hash = SHA256.Create();
-            byte[] bytes = ASCIIEncoding.ASCII.GetBytes(password);
+            byte[] bytes = Encoding.UTF8.GetBytes(password.ToLower());
             byte[] hash = sha256Hash.ComputeHash(bytes);
             return hash;
         }
@@ -57,6 +57,10 @@ namespace CoreAutentico.crypto
                 ret.Status = CryptoStatus.VALID;
              }
              catch(FormatException ex)
+             {
+                 ret.Exception = ex;
+             }
+             catch(CryptographicException ex)
              {
                  ret.Exception = ex;
              }

@@ -4,7 +4,7 @@ namespace CoreAutentico.crypto
 {
     public class CryptoObject
     {
-        public FormatException Exception { get; set; }
+        public Exception Exception { get; set; }
         public string Payload { get; set; }
         public CryptoStatus Status { get; set; }
         public CryptoObject()

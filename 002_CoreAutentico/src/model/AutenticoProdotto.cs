@@ -540,7 +540,7 @@ namespace CoreAutentico.model
                         }
                         // Info, Labels and Imgs are replaced only when the server sends that
                         // array. Otherwise the values already held are kept.
-                        if (ritorno["dati"] != null)
+                        if (ritorno?["dati"] != null)
                         {
                             this.DatiProdotto.Info = new ObservableCollection<string>();
                             foreach (JToken dati in ritorno["dati"] as JArray)
@@ -550,7 +550,7 @@ namespace CoreAutentico.model
                             }
                         }
 
-                        if (ritorno["label"] != null)
+                        if (ritorno?["label"] != null)
                         {
                             this.DatiProdotto.Labels = new ObservableCollection<Labels>();
                             foreach (JToken label in ritorno["label"] as JArray)
@@ -559,7 +559,7 @@ namespace CoreAutentico.model
                             }
                         }
 
-                        if (ritorno["img"] != null)
+                        if (ritorno?["img"] != null)
                         {
                             this.DatiProdotto.Imgs = new ObservableCollection<UriImageSource>();
                             foreach (JToken imgs in ritorno["img"] as JArray)
@@ -669,7 +669,7 @@ namespace CoreAutentico.model
 
                             };
                         }
-                        if (ritorno["dati"] != null)
+                        if (ritorno?["dati"] != null)
                         {
                             this.DatiProdotto.Info = new ObservableCollection<string>();
                             foreach (JToken dati in ritorno["dati"] as JArray)
@@ -678,7 +678,7 @@ namespace CoreAutentico.model
                             }
                         }
 
-                        if (ritorno["label"] != null)
+                        if (ritorno?["label"] != null)
                         {
                             this.DatiProdotto.Labels = new ObservableCollection<Labels>();
                             foreach (JToken label in ritorno["label"] as JArray)
@@ -687,7 +687,7 @@ namespace CoreAutentico.model
                             }
                         }
 
-                        if (ritorno["img"] != null)
+                        if (ritorno?["img"] != null)
                         {
                             this.DatiProdotto.Imgs = new ObservableCollection<UriImageSource>();
                             foreach (JToken imgs in ritorno["img"] as JArray)
@@ -785,7 +785,7 @@ namespace CoreAutentico.model
                             };
                             Debug.WriteLine("Str_crittografica: " + DatiProdotto.Str_crittografica);
                         }
-                        if (ritorno["dati"] != null)
+                        if (ritorno?["dati"] != null)
                         {
                             this.DatiProdotto.Info = new ObservableCollection<string>();
                             foreach (JToken dati in ritorno["dati"] as JArray)
@@ -794,7 +794,7 @@ namespace CoreAutentico.model
                             }
                         }
 
-                        if (ritorno["label"] != null)
+                        if (ritorno?["label"] != null)
                         {
                             this.DatiProdotto.Labels = new ObservableCollection<Labels>();
                             foreach (JToken label in ritorno["label"] as JArray)
@@ -803,7 +803,7 @@ namespace CoreAutentico.model
                             }
                         }
 
-                        if (ritorno["img"] != null)
+                        if (ritorno?["img"] != null)
                         {
                             this.DatiProdotto.Imgs = new ObservableCollection<UriImageSource>();
                             foreach (JToken imgs in ritorno["img"] as JArray)

@@ -40,9 +40,9 @@ namespace CoreAutentico.model
                     registrazione = (int)obj["status"] > 0;
                 }
             }
-            catch
+            catch (Exception e)
             {
-
+                Console.WriteLine(e);
             }
             return registrazione;
         }
@@ -75,9 +75,9 @@ namespace CoreAutentico.model
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
-
+                Console.WriteLine(e);
             }
             return utente;
         }
@@ -98,9 +98,9 @@ namespace CoreAutentico.model
                     send = (int)obj["status"] > 0;
                 }
             }
-            catch
+            catch (Exception e)
             {
-
+                Console.WriteLine(e);
             }
             return send;
 
