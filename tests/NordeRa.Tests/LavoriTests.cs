@@ -163,6 +163,12 @@ namespace NordeRa.Tests
 
             Assert.Contains("Dialogo: Facebook Login", await Fai(t, "tap Accedi con Facebook"));
             await t.Comando("answer");
+            // An e-mail already signed up with a password can't sign in with Google.
+            await Fai(t, "tap Accedi con Google");
+            schermo = await Fai(t, "account " + email + " Anna");
+            Assert.Contains("Dialogo: Errore durante la richiesta. Riprovare.", schermo);
+            Assert.DoesNotContain("Caricamento:", schermo);
+            await t.Comando("answer");
             Assert.Contains("Accesso con Google", await Fai(t, "tap Accedi con Google"));
             schermo = await Fai(t, "account " + email.Replace("@", ".g@") + " Giulia");
             Assert.Contains("Giulia", schermo);
@@ -195,6 +201,8 @@ namespace NordeRa.Tests
             await Fai(t, "tab Storia");
             Assert.Contains("(immagine storia3.png)", await Fai(t, "tap storia1.png"));
             Assert.Contains("(immagine storia5.png)", await Fai(t, "swipe left"));
+            await Fai(t, "swipe left");
+            Assert.Contains("(immagine storia9.png)", await Fai(t, "swipe left"));
         }
     }
 }

@@ -137,24 +137,34 @@ namespace NordeRa.v3.viewModel
             MessagingCenter.Subscribe<string, string>("GoogleLogin", "GoogleLogin", async (obj, obj1) =>
             {
                 UserDialogs.Instance.ShowLoading();
-                string mail = obj1.Split(';')[0];
-                string nome = obj1.Split(';')[1];
-                Utente utente = new Utente();
-                Utente u = await utente.GetUtente(mail, "google");
-                if (u == null)
+                try
                 {
-                    await utente.RegistraUtente(mail, "google", nome, "");
-                    u = await utente.GetUtente(mail, "google");
+                    string mail = obj1.Split(';')[0];
+                    string nome = obj1.Split(';')[1];
+                    Utente utente = new Utente();
+                    Utente u = await utente.GetUtente(mail, "google");
+                    if (u == null)
+                    {
+                        await utente.RegistraUtente(mail, "google", nome, "");
+                        u = await utente.GetUtente(mail, "google");
+                    }
+                    Settings.Login(u.Nome, u.Email, u.Passw, u.Cognome);
+                    Loggato = true;
+                    NonLoggato = false;
+                    Registrazione = false;
+                    Login = false;
+                    OnPropertyChanged(nameof(Email));
+                    OnPropertyChanged(nameof(Nome));
+                    OnPropertyChanged(nameof(Cognome));
                 }
-                Settings.Login(u.Nome, u.Email, u.Passw, u.Cognome);
-                Loggato = true;
-                NonLoggato = false;
-                Registrazione = false;
-                Login = false;
-                OnPropertyChanged(nameof(Email));
-                OnPropertyChanged(nameof(Nome));
-                OnPropertyChanged(nameof(Cognome));
-                UserDialogs.Instance.HideLoading();
+                catch
+                {
+                    UserDialogs.Instance.Alert("Errore durante la richiesta. Riprovare.");
+                }
+                finally
+                {
+                    UserDialogs.Instance.HideLoading();
+                }
             });
         }
 

@@ -171,6 +171,7 @@ namespace NordeRa.v3.viewModel
             
             await Task.Delay(5000);
             Settings.Login("", Email_form, Passw_form, "");
+            UserDialogs.Instance.HideLoading();
             return true;
         }
 
@@ -180,6 +181,7 @@ namespace NordeRa.v3.viewModel
 
             await Task.Delay(5000);
             Settings.Login("", Email_form, Passw_form, "");
+            UserDialogs.Instance.HideLoading();
             return true;
         }
 

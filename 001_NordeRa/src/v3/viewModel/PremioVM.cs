@@ -103,12 +103,11 @@ namespace NordeRa.v3.viewModel
                     { "lang", lang }
                 };
 
-                string response = await Utility.PostRequestWithUrlParamsJson(url, content);
-                JObject test = JObject.Parse(response);
-                Console.WriteLine(test.ToString());
-
                 try
                 {
+                    string response = await Utility.PostRequestWithUrlParamsJson(url, content);
+                    JObject test = JObject.Parse(response);
+                    Console.WriteLine(test.ToString());
 
                     foreach (var o in test["premio"])
                     {

@@ -43,7 +43,8 @@ namespace NordeRa.v3.views
             }
             catch(Exception ex)
             {
-               
+                Console.WriteLine("errore degustazione:" + ex);
+                await DisplayAlert("Attenzione", "C'è stato un errore nell'invio della scheda. Riprova tra qualche secondo.", "OK");
             }
         }
 

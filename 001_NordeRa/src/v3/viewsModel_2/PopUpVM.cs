@@ -105,6 +105,7 @@ namespace NordeRa.v3.viewsModel_2
                     break;
                 case 3:
                     Color4 = new SolidColorBrush(Color.FromHex(resources.Color.LightGray));
+                    Image = "storia9.png";
                     Color2 = Color3 = Color1 = new SolidColorBrush(Color.White);
                     break;
             }
