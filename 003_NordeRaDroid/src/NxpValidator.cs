@@ -74,8 +74,9 @@ namespace NordeRa.Droid
                         byte[] signatureByte = nfcV.Transceive(cmd);
 
                         // NfcV tags are checked with the SLIX2 key and Ultralight tags with
-                        // PUBLIC_KEY, so swapping these keys rejects genuine tags.
-                        valid = CheckEcdsaSignature(PUBLIC_KEY_SLIX2, signatureByte, nfcV.Tag.GetId());
+                        // PUBLIC_KEY, so swapping these keys rejects genuine tags. The NfcV reply
+                        // starts with its response-flags byte; the signature follows it.
+                        valid = CheckEcdsaSignature(PUBLIC_KEY_SLIX2, Arrays.CopyOfRange(signatureByte, 1, signatureByte.Length), nfcV.Tag.GetId());
                         if (valid)
                         {
                             Console.WriteLine("NXP Signature verified!");
