@@ -51,8 +51,7 @@ namespace CoreAutentico.crypto
              try
              {
                  byte[] message = Convert.FromBase64String(input_base64);
-                 byte[] psw = Encoding.UTF8.GetBytes(password.ToLower());
-                 psw = SHA256.Create().ComputeHash(psw);
+                 byte[] psw = GenerateKey(password);
                  ret.Payload= AES_Decrypt(message, psw);
                 ret.Status = CryptoStatus.VALID;
              }
